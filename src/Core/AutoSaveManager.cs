@@ -5,7 +5,7 @@ namespace NotepadSharp.Core;
 
 /// <summary>
 /// Writes editor text on a UI-thread WinForms timer to one GUID-named file in AutoSaveDirectory,
-/// and tries EFS encryption once per ResetEfs.
+/// and, when the Encrypt auto-save files option is on, tries EFS encryption once per ResetEfs.
 /// </summary>
 internal class AutoSaveManager
 {
@@ -34,12 +34,12 @@ internal class AutoSaveManager
 
     public string AutoSaveDirectory { get; set; } = "";
 
-    public void Start(bool freshStart = false)
+    public void Start(bool restoreContent = false)
     {
         // Without a directory, Start does nothing and Enabled stays false.
         if (string.IsNullOrEmpty(AutoSaveDirectory)) return;
-        // With freshStart true, the first tick saves even if nothing has been edited.
-        ContentChanged = freshStart;
+        // With restoreContent true, the first tick saves even if nothing has been edited.
+        ContentChanged = restoreContent;
         Enabled = true;
         _timer.Start();
     }
@@ -102,7 +102,7 @@ internal class AutoSaveManager
 
         try
         {
-            if (_efsEnabled)
+            if (_efsEnabled && SettingsManager.Current.EfsEncryption)
             {
                 if (CanBeEncrypted(filePath))
                     File.Encrypt(filePath);

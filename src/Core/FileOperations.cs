@@ -188,8 +188,8 @@ internal class FileOperations
     {
         "utf-8" => Encoding.UTF8,
         "utf-8-bom" => new UTF8Encoding(true),
-        "utf-16le" => Encoding.Unicode,
-        "utf-16be" => Encoding.BigEndianUnicode,
+        "utf-16le" or "utf-16-le" => Encoding.Unicode,
+        "utf-16be" or "utf-16-be" => Encoding.BigEndianUnicode,
         "ansi" => Encoding.Default,
         _ => Encoding.UTF8
     };

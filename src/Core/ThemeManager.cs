@@ -68,7 +68,7 @@ internal static class ThemeManager
         editor.Styles[ScintillaNET.Style.Default].BackColor = c.Background;
         editor.Styles[ScintillaNET.Style.Default].ForeColor = c.Foreground;
         editor.Styles[ScintillaNET.Style.Default].Font = SettingsManager.Current.FontFamily;
-        editor.Styles[ScintillaNET.Style.Default].SizeF = SettingsManager.Current.FontSize;
+        editor.Styles[ScintillaNET.Style.Default].SizeF = (float)SettingsManager.Current.FontSize;
         // StyleClearAll copies the Default style to every style, so it must follow the Default
         // settings and come before the line-number style, or those margin colours would be
         // overwritten.

@@ -215,6 +215,7 @@ public partial class EditorForm : Form
             }
 
             _fileOps.Open(_options.FilePath, _options.ForcedEncoding);
+            _editor.ReadOnly = _options.ReadOnly;
             RecentFiles.Add(_options.FilePath);
 
             // "is > 0" matches only a non-null positive value. Line numbers are 1-based, and a
@@ -280,7 +281,7 @@ public partial class EditorForm : Form
     /// </summary>
     private void StartAutoSaveIfUntitled(bool autoSaveAvailable)
     {
-        if (!autoSaveAvailable)
+        if (!autoSaveAvailable || !SettingsManager.Current.AutoSaveEnabled)
             return;
 
         if (_fileOps.FilePath is not null)
@@ -649,7 +650,8 @@ public partial class EditorForm : Form
         _fileOps.NewDocument();
         _autoSave.Reset();
         _autoSave.ContentChanged = false;
-        _autoSave.Start(restoreContent: false);
+        if (SettingsManager.Current.AutoSaveEnabled)
+            _autoSave.Start(restoreContent: false);
         _mnuAutoSaveEnable.Checked = _autoSave.Enabled;
     }
 

@@ -1,0 +1,6 @@
+namespace NotepadSharp;
+
+internal static class Strings
+{
+    public const string AppTitle = "NotepadSharp";
+}
