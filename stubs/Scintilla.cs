@@ -80,6 +80,13 @@ public class Scintilla : TextBox
     public string LexerName { get; set; }
     public Technology Technology { get; set; }
 
+    /// <summary>Setting the text puts the caret at its start, with nothing selected.</summary>
+    public override string Text
+    {
+        get => base.Text;
+        set { base.Text = value; Select(0, 0); }
+    }
+
     public StyleCollection Styles => new(this);
     public MarginCollection Margins => new(this);
     public new LineCollection Lines => new(this);

@@ -45,7 +45,7 @@ internal static class TestEnv
         form.Controls.OfType<StatusStrip>().Single().Items[name].Text;
 
     /// <summary>Clicks the menu item found by its path of texts, without the access-key ampersands.</summary>
-    public static void Click(this Form form, params string[] path)
+    public static void ClickMenu(this Form form, params string[] path)
     {
         ToolStripItemCollection items = form.MainMenuStrip.Items;
         ToolStripMenuItem item = null;
@@ -62,7 +62,7 @@ internal static class TestEnv
     /// Answers the modal dialogs that the action opens, in order, and returns their captions and
     /// texts. Fails when fewer dialogs opened than were answered.
     /// </summary>
-    public static List<string> Answer(Action action, params DialogResult[] answers)
+    public static List<string> Answer(Action action, params Action<Form>[] answers)
     {
         var seen = new List<string>();
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -71,7 +71,7 @@ internal static class TestEnv
             var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
             if (dialog is null || seen.Count >= answers.Length) return;
             seen.Add(dialog.Text + ": " + DialogText(dialog));
-            dialog.DialogResult = answers[seen.Count - 1];
+            answers[seen.Count - 1](dialog);
         };
         timer.Start();
         try { action(); }
@@ -79,6 +79,48 @@ internal static class TestEnv
         Assert.Equal(answers.Length, seen.Count);
         return seen;
     }
+
+    public static Action<Form> Reply(DialogResult result) => dialog => dialog.DialogResult = result;
+
+    /// <summary>Types into the dialog's text box (a file dialog's file name) and accepts it.</summary>
+    public static Action<Form> Type(string text) => dialog =>
+    {
+        var box = Descendants(dialog).First(c => c is TextBox
+            || c.GetType() == typeof(ComboBox) && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
+        box.Text = text;
+        if (dialog.AcceptButton is not null) dialog.AcceptButton.PerformClick();
+        else dialog.DialogResult = DialogResult.OK;
+    };
+
+    public static IEnumerable<Control> Descendants(this Control parent) =>
+        parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+    /// <summary>The control (a button, a check box ...) with this text.</summary>
+    public static T Find<T>(this Control parent, string text) where T : Control =>
+        parent.Descendants().OfType<T>().First(c => c.Text == text);
+
+    public static T OpenForm<T>() where T : Form => Application.OpenForms.OfType<T>().LastOrDefault();
+
+    /// <summary>Pumps events until the condition holds, for at most five seconds.</summary>
+    public static bool WaitFor(Func<bool> condition)
+    {
+        var until = DateTime.Now.AddSeconds(5);
+        while (!condition() && DateTime.Now < until)
+        {
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+        return condition();
+    }
+
+    /// <summary>Calls a private member of the program, for what only a pop-up menu reaches.</summary>
+    public static object Call(this object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(target, args);
+
+    public static T Field<T>(this object target, string name) =>
+        (T)target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(target);
 
     /// <summary>Mono's message box draws its text; it keeps it in a field.</summary>
     private static string DialogText(Form dialog) =>

@@ -1,0 +1,123 @@
+using System.Drawing.Printing;
+using NotepadSharp.Core;
+
+namespace NotepadSharp.Tests;
+
+public class FileMenuTests
+{
+    private static string[] RecentItems(Form form) =>
+        ((ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items[0]).DropDownItems["_mnuRecentFiles"])
+            .DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+
+    [Fact]
+    public void Open_recent_files_and_new()
+    {
+        TestEnv.Settings();
+        string a = TestEnv.NewFile("a.txt", "alpha");
+        string b = TestEnv.NewFile("beta.txt", "beta");
+        using var form = TestEnv.Start(a);
+
+        TestEnv.Answer(() => form.ClickMenu("File", "Open..."), TestEnv.Type(b));
+        Assert.Equal("beta", form.Editor().Text);
+        Assert.Equal("beta.txt - NotepadSharp", form.Text);
+        Assert.Equal(["beta.txt", "a.txt"], RecentItems(form).Take(2));
+
+        form.ClickMenu("File", "Recent Files", "a.txt");
+        Assert.Equal("alpha", form.Editor().Text);
+
+        File.Delete(b);
+        var warning = TestEnv.Answer(() => form.ClickMenu("File", "Recent Files", "beta.txt"), TestEnv.Reply(DialogResult.OK));
+        Assert.Contains("File not found: " + b, warning[0]);
+        Assert.DoesNotContain("beta.txt", RecentItems(form));
+
+        form.ClickMenu("File", "Recent Files", "Clear Recent Files");
+        Assert.Equal("No recent files", RecentItems(form)[0]);
+
+        form.ClickMenu("File", "New");
+        Assert.Equal("", form.Editor().Text);
+        Assert.Equal("Untitled - NotepadSharp", form.Text);
+    }
+
+    [Fact]
+    public void Save_save_as_and_save_copy()
+    {
+        TestEnv.Settings(s => s with { AutoSaveAutoRedirect = false });
+        string path = TestEnv.NewFile("a.txt", "one");
+        using var form = TestEnv.Start(path);
+        form.Editor().ReplaceSelection("x");
+        Assert.Equal("*a.txt - NotepadSharp", form.Text);
+
+        form.ClickMenu("File", "Save");
+        Assert.Equal("xone", File.ReadAllText(path));
+        Assert.Equal("a.txt - NotepadSharp", form.Text);
+
+        string copy = Path.Combine(TestEnv.NewDir(), "copy.txt");
+        TestEnv.Answer(() => form.ClickMenu("File", "Save Copy..."), TestEnv.Type(copy));
+        Assert.Equal("xone", File.ReadAllText(copy));
+        Assert.Equal("a.txt - NotepadSharp", form.Text);
+
+        string other = Path.Combine(TestEnv.NewDir(), "b.txt");
+        var asked = TestEnv.Answer(() => form.ClickMenu("File", "Save As..."),
+            TestEnv.Type(other), TestEnv.Reply(DialogResult.No));
+        Assert.Contains("keep auto-save ON", asked[1]);
+        Assert.Equal("xone", File.ReadAllText(other));
+        Assert.Equal("b.txt - NotepadSharp", form.Text);
+        Assert.False(form.Field<ToolStripMenuItem>("_mnuAutoSaveEnable").Checked);
+    }
+
+    [Fact]
+    public void Page_setup_is_kept_in_settings_and_print_counts_its_pages()
+    {
+        TestEnv.Settings(s => s with { PrintMarginLeft = 50, PrintMarginTop = 40, PrintLandscape = true });
+        string path = TestEnv.NewFile("long.txt", string.Join("\n", Enumerable.Range(1, 150)));
+        using var form = TestEnv.Start(path);
+        var document = form.Field<PrintManager>("_printManager").Field<PrintDocument>("_printDoc");
+        Assert.Equal(50, document.DefaultPageSettings.Margins.Left);
+        Assert.True(document.DefaultPageSettings.Landscape);
+
+        TestEnv.Answer(() => form.ClickMenu("File", "Page Setup..."), TestEnv.Reply(DialogResult.OK));
+        Assert.Equal(50, SettingsManager.Current.PrintMarginLeft);
+        Assert.True(SettingsManager.Current.PrintLandscape);
+
+        var preview = new PreviewPrintController();
+        document.PrintController = preview;
+        document.Print();
+        int pages = preview.GetPreviewPageInfo().Length;
+        Assert.True(pages > 1);
+        Assert.Equal(pages, form.Field<PrintManager>("_printManager").Field<int>("_totalPages"));
+    }
+
+    [Fact]
+    public void Destroy_deletes_the_file_and_closes_after_confirmation()
+    {
+        TestEnv.Settings();
+        string path = TestEnv.NewFile("secret.txt", "x");
+        var form = TestEnv.Start(path);
+
+        var asked = TestEnv.Answer(() => form.ClickMenu("File", "Destroy"), TestEnv.Reply(DialogResult.No));
+        Assert.Contains(path, asked[0]);
+        Assert.True(File.Exists(path));
+
+        TestEnv.Settings(s => s with { DestroyNoConfirm = true });
+        form.ClickMenu("File", "Destroy");
+        Assert.False(File.Exists(path));
+        Assert.True(form.IsDisposed);
+    }
+
+    [Fact]
+    public void Closing_with_unsaved_changes_asks_to_save()
+    {
+        TestEnv.Settings();
+        string path = TestEnv.NewFile("a.txt", "one");
+        var form = TestEnv.Start(path);
+        form.Editor().ReplaceSelection("x");
+
+        TestEnv.Answer(form.Close, TestEnv.Reply(DialogResult.Cancel));
+        Assert.False(form.IsDisposed);
+
+        var asked = TestEnv.Answer(form.Close, TestEnv.Reply(DialogResult.Yes));
+        Assert.Contains("Save a.txt now?", asked[0]);
+        Assert.True(form.IsDisposed);
+        Assert.Equal("xone", File.ReadAllText(path));
+    }
+}
