@@ -10,7 +10,7 @@ internal static class EncodingDetector
     {
         using var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         if (stream.Length == 0)
-            return (Encoding.UTF8, false);
+            return (new UTF8Encoding(false), false);
 
         Span<byte> bom = stackalloc byte[4];
         int read = stream.Read(bom);
@@ -26,7 +26,7 @@ internal static class EncodingDetector
         byte[] sample = new byte[sampleSize];
         stream.ReadExactly(sample, 0, sampleSize);
         if (IsValidUtf8(sample))
-            return (Encoding.UTF8, false);
+            return (new UTF8Encoding(false), false);
 
         return (Encoding.Default, false);
     }

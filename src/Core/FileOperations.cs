@@ -186,11 +186,11 @@ internal class FileOperations
 
     private static Encoding ResolveEncoding(string name) => name.ToLowerInvariant() switch
     {
-        "utf-8" => Encoding.UTF8,
+        "utf-8" => new UTF8Encoding(false),
         "utf-8-bom" => new UTF8Encoding(true),
         "utf-16le" or "utf-16-le" => Encoding.Unicode,
         "utf-16be" or "utf-16-be" => Encoding.BigEndianUnicode,
         "ansi" => Encoding.Default,
-        _ => Encoding.UTF8
+        _ => new UTF8Encoding(false)
     };
 }

@@ -1604,12 +1604,12 @@ public partial class EditorForm : Form
     /// </summary>
     private static System.Text.Encoding ResolveEncodingFromCode(string code) => code.ToLowerInvariant() switch
     {
-        "utf-8" => System.Text.Encoding.UTF8,
+        "utf-8" => new System.Text.UTF8Encoding(false),
         "utf-8-bom" => new System.Text.UTF8Encoding(true),
         "utf-16le" => System.Text.Encoding.Unicode,
         "utf-16be" => System.Text.Encoding.BigEndianUnicode,
         "ansi" => System.Text.Encoding.Default,
-        _ => System.Text.Encoding.UTF8,
+        _ => new System.Text.UTF8Encoding(false),
     };
 
     private void OnLineEndingClick(object? sender, EventArgs e)
