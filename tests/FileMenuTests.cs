@@ -120,4 +120,18 @@ public class FileMenuTests
         Assert.True(form.IsDisposed);
         Assert.Equal("xone", File.ReadAllText(path));
     }
+
+    [Fact]
+    public void Dropped_files_are_accepted_and_each_handed_to_a_new_process()
+    {
+        TestEnv.Settings();
+        using var form = TestEnv.Start();
+        var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { TestEnv.NewFile("dropped.txt", "x") }),
+            0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+
+        form.Editor().Call("OnDragEnter", drop);
+        Assert.Equal(DragDropEffects.Copy, drop.Effect);
+        TestEnv.Answer(() => form.Editor().Call("OnDragDrop", drop));
+        Assert.Equal("", form.Editor().Text);
+    }
 }

@@ -60,18 +60,21 @@ internal static class TestEnv
 
     /// <summary>
     /// Answers the modal dialogs that the action opens, in order, and returns their captions and
-    /// texts. Fails when fewer dialogs opened than were answered.
+    /// texts. Fails when another number of dialogs opened; one more than answered is cancelled.
     /// </summary>
     public static List<string> Answer(Action action, params Action<Form>[] answers)
     {
         var seen = new List<string>();
+        var answered = new HashSet<Form>();
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (_, _) =>
         {
-            var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
-            if (dialog is null || seen.Count >= answers.Length) return;
+            var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !answered.Contains(f));
+            if (dialog is null) return;
+            answered.Add(dialog);
             seen.Add(dialog.Text + ": " + DialogText(dialog));
-            answers[seen.Count - 1](dialog);
+            if (seen.Count <= answers.Length) answers[seen.Count - 1](dialog);
+            else dialog.DialogResult = DialogResult.Cancel;
         };
         timer.Start();
         try { action(); }

@@ -112,6 +112,16 @@ public class ToolsTests
         using var _ = form;
         Assert.Contains("specify the directory", asked[0]);
         Assert.False(form.Field<ToolStripMenuItem>("_mnuAutoSaveEnable").Enabled);
+
+        TestEnv.Answer(() => form.ClickMenu("Tools", "Auto-Save", "Set Directory..."), dialog =>
+        {
+            var folders = dialog.Descendants().OfType<TreeView>().Single();
+            folders.SelectedNode = folders.Nodes[0];
+            dialog.AcceptButton.PerformClick();
+        });
+        Assert.True(form.Field<ToolStripMenuItem>("_mnuAutoSaveEnable").Enabled);
+        Assert.NotEqual("", SettingsManager.Current.AutoSaveDirectory);
+        Assert.Equal(SettingsManager.Current.AutoSaveDirectory, form.Field<AutoSaveManager>("_autoSave").AutoSaveDirectory);
     }
 
     [Fact]
