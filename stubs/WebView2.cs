@@ -65,10 +65,7 @@ namespace Microsoft.Web.WebView2.Core
         public bool Cancel { get; set; }
     }
 
-    public class CoreWebView2NavigationCompletedEventArgs : EventArgs
-    {
-        public bool IsSuccess => true;
-    }
+    public class CoreWebView2NavigationCompletedEventArgs : EventArgs { }
 
     public class CoreWebView2ContextMenuRequestedEventArgs : EventArgs
     {
