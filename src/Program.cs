@@ -13,7 +13,6 @@ internal static class Program
         FileMetadataStore.Load();
         ThemeManager.ApplyTheme();
         Application.EnableVisualStyles();
-        Application.SetCompatibleTextRenderingDefault(false);
         Application.Run(CreateMainForm(options));
     }
 
