@@ -7,7 +7,7 @@ namespace NotepadSharp.Tests;
 public class FormatViewTests
 {
     [Fact]
-    public void Insert_image_from_url_as_markdown_or_html()
+    public void Insert_image_embedded_from_url_or_from_a_path_as_markdown_or_html()
     {
         TestEnv.Settings(s => s with { ImageInsertAsHtml = false });
         using var form = TestEnv.Start(TestEnv.NewFile("doc.md", ""), "--edit");
@@ -20,6 +20,17 @@ public class FormatViewTests
         TestEnv.Answer(() => form.ClickMenu("Insert", "Image", "From Internet..."),
             TestEnv.Type("http://127.0.0.1/a.png"), TestEnv.Type("logo"));
         Assert.Equal("<img src=\"http://127.0.0.1/a.png\" alt=\"logo\" />", form.Editor().Text);
+
+        string picture = Path.Combine(TestEnv.NewDir(), "dot.png");
+        File.WriteAllBytes(picture, [1, 2, 3]);
+        form.Editor().Text = "";
+        TestEnv.Answer(() => form.ClickMenu("Insert", "Image", "From File Path..."), TestEnv.Type(picture), TestEnv.Type("dot"));
+        Assert.Equal($"<img src=\"{picture}\" alt=\"dot\" />", form.Editor().Text);
+
+        TestEnv.Settings(s => s with { ImageInsertAsHtml = false });
+        form.Editor().Text = "";
+        TestEnv.Answer(() => form.ClickMenu("Insert", "Image", "Embed (Base64)..."), TestEnv.Type(picture), TestEnv.Type("dot"));
+        Assert.Equal("![dot](data:image/png;base64,AQID)", form.Editor().Text);
     }
 
     [Fact]

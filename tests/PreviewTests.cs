@@ -77,7 +77,8 @@ public class PreviewTests
     [Fact]
     public void Context_menu_edits_and_saves_as_html_with_copied_or_embedded_images()
     {
-        TestEnv.Settings();
+        string log = ToolsTests.StubLog();
+        TestEnv.Settings(s => s with { ExternalEditorPath = Path.Combine(ToolsTests.Stubs, "notepad.exe") });
         string path = NewDocument(out _);
         using var form = TestEnv.Start(path);
         var menu = form.Field<ContextMenuStrip>("_contextMenu");
@@ -89,6 +90,8 @@ public class PreviewTests
         menu.Items.Cast<ToolStripItem>().First(i => i.Text == "Edit in NotepadSharp").PerformClick();
         using (var editor = TestEnv.OpenForm<EditorForm>())
             Assert.Equal(Markdown, editor.Editor().Text);
+        menu.Items.Cast<ToolStripItem>().First(i => i.Text == "Edit in External Editor").PerformClick();
+        Assert.Equal("notepad.exe " + path, ToolsTests.WaitForLine(log));
 
         string embedded = Path.Combine(TestEnv.NewDir(), "embedded.htm");
         TestEnv.Answer(() => menu.Items.Cast<ToolStripItem>().First(i => i.Text == "Save as HTML").PerformClick(),

@@ -6,19 +6,20 @@ namespace NotepadSharp.Tests;
 
 public class ToolsTests
 {
+    internal static readonly string Stubs = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/path"));
+
     /// <summary>Puts stubs/path (notepad.exe, explorer.exe) on PATH and returns the log they write.</summary>
-    private static string StubLog()
+    internal static string StubLog()
     {
-        string stubs = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/path"));
         string path = Environment.GetEnvironmentVariable("PATH");
-        if (!path.StartsWith(stubs))
-            Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + path);
+        if (!path.StartsWith(Stubs))
+            Environment.SetEnvironmentVariable("PATH", Stubs + Path.PathSeparator + path);
         string log = Path.Combine(TestEnv.NewDir(), "stub.log");
         Environment.SetEnvironmentVariable("NOTEPADSHARP_STUB_LOG", log);
         return log;
     }
 
-    private static string WaitForLine(string log)
+    internal static string WaitForLine(string log)
     {
         Assert.True(TestEnv.WaitFor(() => File.Exists(log) && File.ReadAllText(log).EndsWith("\n")));
         return File.ReadAllText(log).Trim();
@@ -28,8 +29,7 @@ public class ToolsTests
     public void Open_in_notepad_and_in_the_external_editor_hand_over_the_file()
     {
         string log = StubLog();
-        string notepad = Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("PATH").Split(Path.PathSeparator)[0] + "/"), "notepad.exe");
-        TestEnv.Settings(s => s with { ExternalEditorPath = notepad });
+        TestEnv.Settings(s => s with { ExternalEditorPath = Path.Combine(Stubs, "notepad.exe") });
         string path = TestEnv.NewFile("my notes.txt", "x");
 
         using (var untitled = TestEnv.Start())
