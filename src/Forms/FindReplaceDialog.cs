@@ -81,7 +81,7 @@ internal class FindReplaceDialog : Form
     private int Scan(string text, int start, bool forward)
     {
         string term = _txtFind.Text;
-        var comparison = _chkMatchCase.Checked ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+        var comparison = Comparison;
         while (forward ? start <= text.Length : start >= 0)
         {
             int i = forward
@@ -94,6 +94,9 @@ internal class FindReplaceDialog : Form
         return -1;
     }
 
+    private StringComparison Comparison =>
+        _chkMatchCase.Checked ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+
     private static bool IsWholeWord(string text, int index, int length)
     {
         static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_';
@@ -105,8 +108,7 @@ internal class FindReplaceDialog : Form
     private void OnReplace(object? sender, EventArgs e)
     {
         string selected = _editor.SelectedText;
-        var comparison = _chkMatchCase.Checked ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-        if (selected.Length > 0 && string.Equals(selected, _txtFind.Text, comparison))
+        if (selected.Length > 0 && string.Equals(selected, _txtFind.Text, Comparison))
             _editor.ReplaceSelection(_txtReplace.Text);
         FindNext();
     }
