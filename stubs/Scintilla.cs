@@ -80,11 +80,14 @@ public class Scintilla : TextBox
     public string LexerName { get; set; }
     public Technology Technology { get; set; }
 
-    /// <summary>Setting the text puts the caret at its start, with nothing selected.</summary>
+    /// <summary>
+    /// Setting the text puts the caret at its start, with nothing selected; a read-only document
+    /// keeps its text.
+    /// </summary>
     public override string Text
     {
         get => base.Text;
-        set { base.Text = value; Select(0, 0); }
+        set { if (ReadOnly) return; base.Text = value; Select(0, 0); }
     }
 
     public StyleCollection Styles => new(this);

@@ -12,7 +12,7 @@ public class FileMenuTests
     [Fact]
     public void Open_recent_files_and_new()
     {
-        TestEnv.Settings();
+        TestEnv.Settings(s => s with { DefaultLineEnding = "lf" });
         string a = TestEnv.NewFile("a.txt", "alpha");
         string b = TestEnv.NewFile("beta.txt", "beta");
         using var form = TestEnv.Start(a);
@@ -36,6 +36,8 @@ public class FileMenuTests
         form.ClickMenu("File", "New");
         Assert.Equal("", form.Editor().Text);
         Assert.Equal("Untitled - NotepadSharp", form.Text);
+        form.Editor().Call("OnKeyPress", new KeyPressEventArgs('\r'));
+        Assert.Equal("\n", form.Editor().Text);
     }
 
     [Fact]

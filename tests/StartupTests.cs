@@ -22,12 +22,14 @@ public class StartupTests
     }
 
     [Fact]
-    public void No_file_starts_an_untitled_document()
+    public void No_file_starts_an_untitled_document_with_the_default_line_ending()
     {
-        TestEnv.Settings();
+        TestEnv.Settings(s => s with { DefaultLineEnding = "lf" });
         using var form = TestEnv.Start();
         Assert.Equal("Untitled - NotepadSharp", form.Text);
         Assert.Equal("", form.Editor().Text);
+        form.Editor().Call("OnKeyPress", new KeyPressEventArgs('\r'));
+        Assert.Equal("\n", form.Editor().Text);
     }
 
     [Fact]
@@ -56,7 +58,22 @@ public class StartupTests
         Assert.Equal("UTF-16 LE", form.Status("_statusEncoding"));
         Assert.True(form.Editor().ReadOnly);
         form.ClickMenu("Edit", "Time/Date");
+        Clipboard.SetText("replaced");
+        form.ClickMenu("Edit", "Paste All");
         Assert.Equal("wide", form.Editor().Text);
+        Assert.Equal("wide.txt - NotepadSharp", form.Text);
+
+        TestEnv.Answer(() => form.Call("OnReopenWithEncoding", new ToolStripMenuItem { Tag = "utf-16be" }, EventArgs.Empty),
+            TestEnv.Reply(DialogResult.Yes));
+        Assert.Equal("UTF-16 BE", form.Status("_statusEncoding"));
+        Assert.Equal(System.Text.Encoding.BigEndianUnicode.GetString(File.ReadAllBytes(path)), form.Editor().Text);
+        Assert.True(form.Editor().ReadOnly);
+
+        TestEnv.Answer(() => form.ClickMenu("File", "Open..."), TestEnv.Type(TestEnv.NewFile("b.txt", "b")));
+        Assert.False(form.Editor().ReadOnly);
+        form.Editor().ReadOnly = true;
+        form.ClickMenu("File", "New");
+        Assert.False(form.Editor().ReadOnly);
     }
 
     [Fact]

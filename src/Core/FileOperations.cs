@@ -36,6 +36,7 @@ internal class FileOperations
         FileEncoding = ResolveEncoding(SettingsManager.Current.DefaultEncoding);
         // Any setting other than "LF", in any case, becomes CRLF.
         LineEnding = SettingsManager.Current.DefaultLineEnding.ToUpperInvariant() == "LF" ? "LF" : "CRLF";
+        _editor.EolMode = LineEnding == "LF" ? Eol.Lf : Eol.CrLf;
         // Every text change marks the document dirty, except while _loading suppresses it during a
         // programmatic load.
         _editor.TextChanged += (_, _) => SetDirty(true);
@@ -65,6 +66,7 @@ internal class FileOperations
         }
 
         string content = File.ReadAllText(filePath, encoding);
+        _editor.ReadOnly = false;
         _loading = true;
         try { _editor.Text = content; } finally { _loading = false; }
         LineEnding = DetectLineEnding(content);
@@ -91,6 +93,7 @@ internal class FileOperations
         }
 
         string content = File.ReadAllText(sourcePath, encoding);
+        _editor.ReadOnly = false;
         _loading = true;
         try { _editor.Text = content; } finally { _loading = false; }
         LineEnding = DetectLineEnding(content);
@@ -129,11 +132,13 @@ internal class FileOperations
 
     public void NewDocument()
     {
+        _editor.ReadOnly = false;
         _loading = true;
         try { _editor.Text = string.Empty; } finally { _loading = false; }
         FilePath = null;
         FileEncoding = ResolveEncoding(SettingsManager.Current.DefaultEncoding);
         LineEnding = SettingsManager.Current.DefaultLineEnding.ToUpperInvariant() == "LF" ? "LF" : "CRLF";
+        _editor.EolMode = LineEnding == "LF" ? Eol.Lf : Eol.CrLf;
         IsSyntaxDisabledForLargeFile = false;
         SetDirty(false);
         FileChanged?.Invoke();

@@ -1567,7 +1567,10 @@ public partial class EditorForm : Form
 
         try
         {
+            // The same file stays read-only when it was.
+            bool readOnly = _editor.ReadOnly;
             _fileOps.Open(_fileOps.FilePath, encoding);
+            _editor.ReadOnly = readOnly;
         }
         catch (Exception ex)
         {
