@@ -1,6 +1,7 @@
 // Stand-in for Microsoft Edge WebView2 (Microsoft.Web.WebView2.WinForms and .Core), a browser
 // engine that these machines lack. It runs no script and renders nothing: Navigate shows the HTML
-// of the file that a file: URI names as plain read-only text, and raises the events the form uses.
+// of the file that a file: URI names as plain read-only text, and raises the events the form uses;
+// a double-click on a link's href value navigates to it.
 using System.ComponentModel;
 
 namespace Microsoft.Web.WebView2.WinForms
@@ -26,6 +27,7 @@ namespace Microsoft.Web.WebView2.WinForms
                 if (e.Button == MouseButtons.Right)
                     CoreWebView2?.RaiseContextMenuRequested();
             };
+            Page.MouseDoubleClick += (_, e) => CoreWebView2?.FollowLink(Page.GetCharIndexFromPosition(e.Location));
         }
 
         public bool AllowExternalDrop { get; set; }
@@ -75,6 +77,7 @@ namespace Microsoft.Web.WebView2.Core
     public class CoreWebView2
     {
         private readonly WebView2 _view;
+        private string _pageUri;
 
         internal CoreWebView2(WebView2 view) => _view = view;
 
@@ -90,11 +93,27 @@ namespace Microsoft.Web.WebView2.Core
             NavigationStarting?.Invoke(this, starting);
             if (starting.Cancel) return;
             _view.Page.Text = File.ReadAllText(new Uri(uri).LocalPath);
+            _pageUri = uri;
             NavigationCompleted?.Invoke(this, new CoreWebView2NavigationCompletedEventArgs());
         }
 
         /// <summary>There is no script engine: every script answers "null".</summary>
         public Task<string> ExecuteScriptAsync(string javaScript) => Task.FromResult("null");
+
+        /// <summary>
+        /// A double-click on the href value of a link in the shown page navigates to it, resolved
+        /// against the page's URI, as a click on the link would.
+        /// </summary>
+        internal void FollowLink(int position)
+        {
+            string page = _view.Page.Text;
+            string before = page.Substring(0, position);
+            int tag = before.LastIndexOf("<a ", StringComparison.Ordinal);
+            int href = before.LastIndexOf("href=\"", StringComparison.Ordinal);
+            if (tag < 0 || href < tag || before.IndexOf('>', tag) >= 0 || before.IndexOf('"', href + 6) >= 0) return;
+            string value = page.Substring(href + 6, page.IndexOf('"', href + 6) - href - 6);
+            Navigate(new Uri(new Uri(_pageUri), System.Net.WebUtility.HtmlDecode(value)).AbsoluteUri);
+        }
 
         internal void RaiseContextMenuRequested() =>
             ContextMenuRequested?.Invoke(this, new CoreWebView2ContextMenuRequestedEventArgs());
