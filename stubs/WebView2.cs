@@ -110,9 +110,11 @@ namespace Microsoft.Web.WebView2.Core
             string before = page.Substring(0, position);
             int tag = before.LastIndexOf("<a ", StringComparison.Ordinal);
             int href = before.LastIndexOf("href=\"", StringComparison.Ordinal);
-            if (tag < 0 || href < tag || before.IndexOf('>', tag) >= 0 || before.IndexOf('"', href + 6) >= 0) return;
-            string value = page.Substring(href + 6, page.IndexOf('"', href + 6) - href - 6);
-            Navigate(new Uri(new Uri(_pageUri), System.Net.WebUtility.HtmlDecode(value)).AbsoluteUri);
+            if (tag < 0 || href < tag || before.IndexOf('>', tag) >= 0) return;
+            int start = href + "href=\"".Length;
+            int end = page.IndexOf('"', start);
+            if (end < position) return;
+            Navigate(new Uri(new Uri(_pageUri), System.Net.WebUtility.HtmlDecode(page.Substring(start, end - start))).AbsoluteUri);
         }
 
         internal void RaiseContextMenuRequested() =>
