@@ -174,5 +174,9 @@ public class FormatViewTests
         form.Editor().CurrentPosition = form.Editor().TextLength;
         form.Editor().Call("OnKeyPress", new KeyPressEventArgs('\r'));
         Assert.Equal("one\ntwo\n\n", form.Editor().Text);
+
+        form.Editor().ReplaceSelection("\u00e9");
+        form.Call("OnSaveWithEncoding", new ToolStripMenuItem { Tag = "ansi" }, EventArgs.Empty);
+        Assert.Equal((byte)0xE9, File.ReadAllBytes(path).Last());
     }
 }

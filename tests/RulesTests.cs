@@ -1,4 +1,3 @@
-using System.Text;
 using NotepadSharp.Core;
 using ScintillaNET;
 
@@ -10,7 +9,8 @@ public class RulesTests
     public void Encoding_and_line_ending_detection()
     {
         TestEnv.Settings();
-        var file = new FileOperations(new Scintilla());
+        var editor = new Scintilla();
+        var file = new FileOperations(editor);
         string path = Path.Combine(TestEnv.NewDir(), "e.txt");
         (byte[] Bytes, string Name, string Ending)[] cases =
         [
@@ -30,7 +30,9 @@ public class RulesTests
 
         File.WriteAllBytes(path, [(byte)'a', 0xE9, (byte)'b']);
         file.Open(path);
-        Assert.Same(Encoding.Default, file.FileEncoding);
+        Assert.Equal("a\u00e9b", editor.Text);
+        file.Save();
+        Assert.Equal([(byte)'a', 0xE9, (byte)'b'], File.ReadAllBytes(path));
 
         File.WriteAllBytes(path, [(byte)'a']);
         file.Open(path);

@@ -57,6 +57,10 @@ public class StartupTests
         Assert.Equal("wide", form.Editor().Text);
         Assert.Equal("UTF-16 LE", form.Status("_statusEncoding"));
         Assert.True(form.Editor().ReadOnly);
+        string legacy = TestEnv.NewFile("legacy.txt", "");
+        File.WriteAllBytes(legacy, [(byte)'c', 0xE9]);
+        using (var ansi = TestEnv.Start(legacy, "--encoding", "ansi"))
+            Assert.Equal("c\u00e9", ansi.Editor().Text);
         form.ClickMenu("Edit", "Time/Date");
         Clipboard.SetText("replaced");
         form.ClickMenu("Edit", "Paste All");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 namespace NotepadSharp.Core;
@@ -28,7 +29,7 @@ internal static class EncodingDetector
         if (IsValidUtf8(sample))
             return (new UTF8Encoding(false), false);
 
-        return (Encoding.Default, false);
+        return (Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage), false);
     }
 
     private static bool IsValidUtf8(byte[] data)

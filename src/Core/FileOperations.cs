@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using ScintillaNET;
@@ -195,7 +196,7 @@ internal class FileOperations
         "utf-8-bom" => new UTF8Encoding(true),
         "utf-16le" or "utf-16-le" => Encoding.Unicode,
         "utf-16be" or "utf-16-be" => Encoding.BigEndianUnicode,
-        "ansi" => Encoding.Default,
+        "ansi" => Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage),
         _ => new UTF8Encoding(false)
     };
 }
