@@ -40,6 +40,8 @@ public class EditMenuTests
         Clipboard.SetText("replaced");
         form.ClickMenu("Edit", "Paste All");
         Assert.Equal("replaced", editor.Text);
+        var asked = TestEnv.Answer(form.Close, TestEnv.Reply(DialogResult.No));
+        Assert.Contains("Save a.txt now?", asked[0]);
     }
 
     [Fact]

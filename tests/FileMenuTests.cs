@@ -16,8 +16,12 @@ public class FileMenuTests
         string a = TestEnv.NewFile("a.txt", "alpha");
         string b = TestEnv.NewFile("beta.txt", "beta");
         using var form = TestEnv.Start(a);
+        form.Editor().ReplaceSelection("x");
 
-        TestEnv.Answer(() => form.ClickMenu("File", "Open..."), TestEnv.Type(b));
+        var asked = TestEnv.Answer(() => form.ClickMenu("File", "Open..."), TestEnv.Type(b), TestEnv.Reply(DialogResult.Cancel));
+        Assert.Contains("Save a.txt now?", asked[1]);
+        Assert.Equal("xalpha", form.Editor().Text);
+        TestEnv.Answer(() => form.ClickMenu("File", "Open..."), TestEnv.Type(b), TestEnv.Reply(DialogResult.No));
         Assert.Equal("beta", form.Editor().Text);
         Assert.Equal("beta.txt - NotepadSharp", form.Text);
         Assert.Equal(["beta.txt", "a.txt"], RecentItems(form).Take(2));
@@ -121,6 +125,13 @@ public class FileMenuTests
         Assert.Contains("Save a.txt now?", asked[0]);
         Assert.True(form.IsDisposed);
         Assert.Equal("xone", File.ReadAllText(path));
+
+        TestEnv.Settings(s => s with { AutoSaveEnabled = false });
+        var untitled = TestEnv.Start();
+        untitled.Editor().ReplaceSelection("draft");
+        asked = TestEnv.Answer(untitled.Close, TestEnv.Reply(DialogResult.No));
+        Assert.Contains("Save Untitled now?", asked[0]);
+        Assert.True(untitled.IsDisposed);
     }
 
     [Fact]

@@ -531,6 +531,8 @@ public partial class EditorForm : Form
                 if (result != DialogResult.Yes)
                     return;
             }
+            if (!ConfirmUnsavedChanges())
+                return;
             _fileOps.Open(path);
             RecentFiles.Add(path);
             LoadCustomWindowTitle();
@@ -647,6 +649,9 @@ public partial class EditorForm : Form
     /// </summary>
     private void OnNew(object? sender, EventArgs e)
     {
+        if (!ConfirmUnsavedChanges())
+            return;
+        _customWindowTitle = null;
         _fileOps.NewDocument();
         _autoSave.Reset();
         _autoSave.ContentChanged = false;
@@ -684,6 +689,8 @@ public partial class EditorForm : Form
                     return;
             }
 
+            if (!ConfirmUnsavedChanges())
+                return;
             _fileOps.Open(dlg.FileName);
             RecentFiles.Add(dlg.FileName);
             LoadCustomWindowTitle();
@@ -777,7 +784,8 @@ public partial class EditorForm : Form
             }
 
             // Paste All replaces the whole text rather than inserting at the caret. With auto-save
-            // on, the session is reset and marked changed so the next tick writes the new text.
+            // on, the session is reset and marked changed so the next tick writes the new text;
+            // without it, the flag follows the document, so closing still asks about the new text.
             _editor.Text = clipboardText;
             if (_autoSave.Enabled)
             {
@@ -786,7 +794,7 @@ public partial class EditorForm : Form
             }
             else
             {
-                _autoSave.ContentChanged = false;
+                _autoSave.ContentChanged = _fileOps.IsDirty;
             }
         }
         catch (Exception ex)
@@ -1571,6 +1579,7 @@ public partial class EditorForm : Form
             bool readOnly = _editor.ReadOnly;
             _fileOps.Open(_fileOps.FilePath, encoding);
             _editor.ReadOnly = readOnly;
+            _autoSave.ContentChanged = false;
         }
         catch (Exception ex)
         {
@@ -1593,6 +1602,7 @@ public partial class EditorForm : Form
             try
             {
                 _fileOps.Save();
+                _autoSave.ContentChanged = false;
             }
             catch (Exception ex)
             {
@@ -1763,20 +1773,20 @@ public partial class EditorForm : Form
     }
 
     /// <summary>
-    /// Untitled documents never prompt, because auto-save holds them. The auto-save ContentChanged
-    /// flag serves as the dirty flag here. Choosing Cancel, or a save that fails, keeps the window
-    /// open.
+    /// Untitled documents prompt only while auto-save is off, since otherwise auto-save holds them.
+    /// The auto-save ContentChanged flag serves as the dirty flag here. Choosing Cancel, or a save
+    /// that fails, keeps the window open.
     /// </summary>
     private void EditorForm_FormClosing(object? sender, FormClosingEventArgs e)
     {
-        if (_fileOps.FilePath is null)
+        if (_fileOps.FilePath is null && _autoSave.Enabled)
             return;
 
         if (!_autoSave.ContentChanged)
             return;
 
         var result = MessageBox.Show(this,
-            $"There are unsaved changes. Save {Path.GetFileName(_fileOps.FilePath)} now?",
+            $"There are unsaved changes. Save {Path.GetFileName(_fileOps.FilePath) ?? "Untitled"} now?",
             Strings.AppTitle,
             MessageBoxButtons.YesNoCancel,
             MessageBoxIcon.Question);
@@ -1788,6 +1798,17 @@ public partial class EditorForm : Form
             if (!PerformSave())
                 e.Cancel = true;
         }
+    }
+
+    /// <summary>
+    /// Before New or Open replaces the document, unsaved changes are asked about as on closing.
+    /// False means Cancel, or a save that failed, and the document stays.
+    /// </summary>
+    private bool ConfirmUnsavedChanges()
+    {
+        var closing = new FormClosingEventArgs(CloseReason.None, false);
+        EditorForm_FormClosing(this, closing);
+        return !closing.Cancel;
     }
 
     protected override void Dispose(bool disposing)
