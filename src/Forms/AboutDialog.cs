@@ -40,7 +40,7 @@ internal class AboutDialog : Form
         try
         {
             // Load application icon from the executable
-            var icon = Icon.ExtractAssociatedIcon(System.Windows.Forms.Application.ExecutablePath);
+            using var icon = Icon.ExtractAssociatedIcon(System.Windows.Forms.Application.ExecutablePath);
             if (icon != null)
             {
                 _picIcon.Image = icon.ToBitmap();

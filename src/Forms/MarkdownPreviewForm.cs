@@ -34,7 +34,7 @@ internal class MarkdownPreviewForm : Form
     public MarkdownPreviewForm(StartupOptions options)
     {
         _filePath = options.FilePath ?? throw new ArgumentException("FilePath is required for markdown preview.");
-        _htmlFilePath = Path.GetTempFileName() + ".htm";
+        _htmlFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".htm");
 
         InitializeComponent();
         Text = Path.GetFileName(_filePath) + " - NotepadSharp [Preview]";
