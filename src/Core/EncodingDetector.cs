@@ -7,6 +7,11 @@ internal static class EncodingDetector
 {
     private const int HeuristicReadSize = 64 * 1024;
 
+    /// <summary>
+    /// The "ANSI" code page is the current culture's, since Encoding.Default is UTF-8 under Mono.
+    /// </summary>
+    public static Encoding Ansi => Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
+
     public static (Encoding Encoding, bool HasBom) Detect(string filePath)
     {
         using var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
@@ -29,7 +34,7 @@ internal static class EncodingDetector
         if (IsValidUtf8(sample))
             return (new UTF8Encoding(false), false);
 
-        return (Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage), false);
+        return (Ansi, false);
     }
 
     private static bool IsValidUtf8(byte[] data)

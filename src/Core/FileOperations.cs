@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using ScintillaNET;
@@ -196,7 +195,7 @@ internal class FileOperations
         "utf-8-bom" => new UTF8Encoding(true),
         "utf-16le" or "utf-16-le" => Encoding.Unicode,
         "utf-16be" or "utf-16-be" => Encoding.BigEndianUnicode,
-        "ansi" => Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage),
+        "ansi" => EncodingDetector.Ansi,
         _ => new UTF8Encoding(false)
     };
 }

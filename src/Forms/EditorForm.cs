@@ -1621,7 +1621,7 @@ public partial class EditorForm : Form
         "utf-8-bom" => new System.Text.UTF8Encoding(true),
         "utf-16le" => System.Text.Encoding.Unicode,
         "utf-16be" => System.Text.Encoding.BigEndianUnicode,
-        "ansi" => System.Text.Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ANSICodePage),
+        "ansi" => EncodingDetector.Ansi,
         _ => new System.Text.UTF8Encoding(false),
     };
 
