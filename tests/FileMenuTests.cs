@@ -85,10 +85,9 @@ public class FileMenuTests
         Assert.Equal(50, SettingsManager.Current.PrintMarginLeft);
         Assert.True(SettingsManager.Current.PrintLandscape);
 
-        var preview = new PreviewPrintController();
-        document.PrintController = preview;
+        int pages = 0;
+        document.PrintPage += (_, _) => pages++;
         document.Print();
-        int pages = preview.GetPreviewPageInfo().Length;
         Assert.True(pages > 1);
         Assert.Equal(pages, form.Field<PrintManager>("_printManager").Field<int>("_totalPages"));
     }

@@ -110,7 +110,7 @@ internal class PrintManager
     {
         using var measureFont = new Font(_editor.Styles[Style.Default].Font,
             Math.Max(_editor.Styles[Style.Default].SizeF, 6f));
-        float lineHeight = measureFont.GetHeight(96f);
+        float lineHeight = measureFont.GetHeight(100f);
         if (lineHeight <= 0) lineHeight = 14f;
 
         var margins = _pageSettings.Margins;

@@ -12,6 +12,8 @@ public partial class EditorForm : Form
     private FindReplaceDialog _findReplace;
     private SyntaxDefinition? _syntaxOverride;
     private bool _syntaxAutoDetect = true;
+    // The status bar's encoding or line-ending menu last shown; the next click disposes it.
+    private ContextMenuStrip? _statusMenu;
 
     private const string OpenFileFilter = "Text Files|*.txt;*.log;*.md;*.markdown;*.json;*.xml;*.cs;*.py;*.js;*.ts;*.html;*.css;*.sql;*.cfg;*.ini;*.yaml;*.yml|All Files|*.*";
     private const string SaveFileFilter = "Text Files|*.txt|Markdown Files|*.md;*.markdown|All Files|*.*";
@@ -1521,7 +1523,8 @@ public partial class EditorForm : Form
     private void OnEncodingClick(object? sender, EventArgs e)
     {
         // A fresh menu is built on every click and shown at the label's top-left corner.
-        var menu = new ContextMenuStrip();
+        _statusMenu?.Dispose();
+        var menu = _statusMenu = new ContextMenuStrip();
 
         var reopenSub = new ToolStripMenuItem("Reopen with Encoding");
         foreach (var (name, code) in GetEncodingOptions())
@@ -1627,7 +1630,8 @@ public partial class EditorForm : Form
 
     private void OnLineEndingClick(object? sender, EventArgs e)
     {
-        var menu = new ContextMenuStrip();
+        _statusMenu?.Dispose();
+        var menu = _statusMenu = new ContextMenuStrip();
 
         var toCrlf = new ToolStripMenuItem("Convert to CRLF");
         toCrlf.Click += (_, _) => ConvertLineEndings("CRLF");
