@@ -90,7 +90,7 @@ internal static class ThemeManager
     {
         MessageBox.Show(
             "Theme change will take effect after restarting NotepadSharp.",
-            "NotepadSharp",
+            Strings.AppTitle,
             MessageBoxButtons.OK,
             MessageBoxIcon.Information);
     }

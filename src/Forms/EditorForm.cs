@@ -358,7 +358,7 @@ public partial class EditorForm : Form
     /// The check ignores case, so "A.NSTXT" counts.
     /// </summary>
     private static bool IsTemporaryFile(string path) =>
-        string.Equals(Path.GetExtension(path), ".nstxt", StringComparison.OrdinalIgnoreCase);
+        string.Equals(Path.GetExtension(path), AutoSaveManager.TempFileExtension, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// Deletion is best-effort. Errors are swallowed and an empty path does nothing.

@@ -62,7 +62,7 @@ internal class MarkdownPreviewForm : Form
             MessageBox.Show(ex.Message);
             MessageBox.Show(this,
                 "WebView2 Runtime is not installed. Download from:\nhttps://developer.microsoft.com/microsoft-edge/webview2/",
-                "NotepadSharp", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Strings.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             try
             {
                 Process.Start(new ProcessStartInfo(Application.ExecutablePath, $"\"{_filePath}\" --edit") { UseShellExecute = true });
@@ -433,7 +433,7 @@ internal class MarkdownPreviewForm : Form
             // Open images and other files with their default external application once the user confirms
             var answer = MessageBox.Show(this,
                 $"Open \"{sourcePath}\" with its default application?",
-                "NotepadSharp", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                Strings.AppTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
             if (answer != DialogResult.Yes) return;
 
             try
@@ -513,7 +513,7 @@ internal class MarkdownPreviewForm : Form
         {
             MessageBox.Show(this,
                 $"Failed to open external editor: {ex.Message}",
-                "NotepadSharp", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Strings.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 
@@ -609,7 +609,7 @@ internal class MarkdownPreviewForm : Form
         catch (Exception ex)
         {
             MessageBox.Show(this, $"Failed to read source file: {ex.Message}",
-                "NotepadSharp", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Strings.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;
         }
 
@@ -634,7 +634,7 @@ internal class MarkdownPreviewForm : Form
         catch (Exception ex)
         {
             MessageBox.Show(this, $"Failed to save HTML: {ex.Message}",
-                "NotepadSharp", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Strings.AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 
